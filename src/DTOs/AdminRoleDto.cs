@@ -1,0 +1,24 @@
+namespace DRAROLIO.ORG.Api.DTOs;
+
+public record PermissionViewDto(
+    string Key,
+    string Label,
+    string Category
+);
+
+public record RoleViewDto(
+    string Name,
+    string Description,
+    bool IsSystem,
+    int UserCount,
+    IReadOnlyList<string> Permissions
+);
+
+/// <summary>
+/// No IsSystem or UserCount here, so callers cannot set them.
+/// </summary>
+public record CreateRoleDto(
+    string Name,
+    string Description,
+    IReadOnlyList<string> Permissions
+);
