@@ -22,3 +22,11 @@ public record CreateRoleDto(
     string Description,
     IReadOnlyList<string> Permissions
 );
+
+/// <summary>
+/// The name comes from the URL; the permissions replace the role's grants.
+/// </summary>
+public record UpdateRoleDto(
+    string Description,
+    IReadOnlyList<string> Permissions
+);

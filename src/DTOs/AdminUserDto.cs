@@ -24,3 +24,8 @@ public record AdminUserViewDto(
     bool IsActive,
     DateTime CreatedAt
 );
+
+public record LoginDto(
+    string Username,
+    string Password
+);

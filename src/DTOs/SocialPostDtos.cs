@@ -1,5 +1,4 @@
 using System.ComponentModel.DataAnnotations;
-using DRAROLIO.ORG.Api.Entities;
 
 namespace DRAROLIO.ORG.Api.DTOs;
 
@@ -35,3 +34,8 @@ public sealed record PublishSocialPostRequest
 }
 
 public sealed record SocialPostSyncResponse(int FacebookPosts, int InstagramPosts, DateTime SyncedAt);
+
+/// <summary>
+/// Read from the settings alone; nothing is asked of Meta.
+/// </summary>
+public sealed record MetaConnectionStatus(bool FacebookConfigured, bool InstagramConfigured);

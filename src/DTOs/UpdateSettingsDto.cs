@@ -1,5 +1,3 @@
-using DRAROLIO.ORG.Api.Entities;
-
 namespace DRAROLIO.ORG.Api.DTOs;
 
 /// <summary>

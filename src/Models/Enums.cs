@@ -22,7 +22,13 @@ public enum BeneficiaryStatus
     UnderReview = 1,
     Active = 2,
     Inactive = 3,
-    Closed = 4
+    Closed = 4,
+
+    /// <summary>
+    /// Names that UpdateStatus uses for the two states before admission.
+    /// </summary>
+    Pending = Applied,
+    Approved = UnderReview
 }
 
 public enum CampaignStatus

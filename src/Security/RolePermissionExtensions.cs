@@ -1,7 +1,5 @@
-using DRAROLIO.ORG.Api.HostConfig;
 using Microsoft.AspNetCore.Authorization;
 using Microsoft.EntityFrameworkCore;
-using DRAROLIO.ORG.Domain.Entities;
 
 namespace DRAROLIO.ORG.Api.Security;
 
