@@ -9,11 +9,11 @@ cd "$(dirname "$0")/.."
 mode=${1:-}
 [[ $mode == test || $mode == start ]] || { echo "usage: bash scripts/run.sh test|start" >&2; exit 2; }
 
-if ! command -v mariadbd >/dev/null; then
+if ! dpkg -s mariadb-server >/dev/null 2>&1; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server >/dev/null
 fi
-if ! mariadb-admin ping --silent 2>/dev/null; then
+if ! mariadb-admin ping --silent >/dev/null 2>&1; then
   service mariadb start >/dev/null
 fi
 # The user of the connection strings in src/appsettings*.json; it may create the databases whose
