@@ -9,7 +9,7 @@ cd "$(dirname "$0")/.."
 mode=${1:-}
 [[ $mode == test || $mode == start ]] || { echo "usage: bash scripts/run.sh test|start" >&2; exit 2; }
 
-if ! dpkg -s mariadb-server >/dev/null 2>&1; then
+if ! dpkg-query -W -f='${Status}' mariadb-server 2>/dev/null | grep -q 'ok installed'; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mariadb-server >/dev/null
 fi
