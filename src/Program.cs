@@ -11,30 +11,26 @@ var builder = WebApplication.CreateBuilder(args);
 
 builder.Services.AddControllers();
 builder.Services.AddHttpContextAccessor();
-// Settings are read when a service is made, so a test host's own settings take effect.
-builder.Services.AddDbContext<AppDbContext>((services, options) => options.UseMySql(
-    services.GetRequiredService<IConfiguration>().GetConnectionString("DefaultConnection"),
-    AppDbContext.ServerVersion));
+// Settings are read inside the lambdas, when a service is made, so a test host's own settings
+// take effect.
+builder.Services.AddDbContext<AppDbContext>(options => options.UseMySql(
+    builder.Configuration.GetConnectionString("DefaultConnection"), AppDbContext.ServerVersion));
 builder.Services.AddScoped<IAuditService, AuditService>();
 builder.Services.AddScoped<IBeneficiaryWorkflowService, BeneficiaryWorkflowService>();
 builder.Services.AddSingleton<ITokenService, TokenService>();
-builder.Services.AddHttpClient<IPaymentService, RazorpayPaymentService>((services, client) =>
-    client.BaseAddress = new Uri(services.GetRequiredService<IConfiguration>()["Razorpay:BaseUrl"]
-        ?? "https://api.razorpay.com/"));
+builder.Services.AddHttpClient<IPaymentService, RazorpayPaymentService>(client =>
+    client.BaseAddress = new Uri(builder.Configuration["Razorpay:BaseUrl"] ?? "https://api.razorpay.com/"));
 builder.Services.Configure<MetaGraphOptions>(builder.Configuration.GetSection("MetaGraph"));
-builder.Services.AddHttpClient<IMetaGraphService, MetaGraphClient>((services, client) =>
-    client.BaseAddress = new Uri(services.GetRequiredService<IConfiguration>()["MetaGraph:BaseUrl"]
-        ?? "https://graph.facebook.com/"));
+builder.Services.AddHttpClient<IMetaGraphService, MetaGraphClient>(client =>
+    client.BaseAddress = new Uri(builder.Configuration["MetaGraph:BaseUrl"] ?? "https://graph.facebook.com/"));
 
-builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer();
-builder.Services.AddOptions<JwtBearerOptions>(JwtBearerDefaults.AuthenticationScheme)
-    .Configure<IConfiguration>((options, configuration) =>
-        options.TokenValidationParameters = new TokenValidationParameters
-        {
-            ValidateIssuer = false,
-            ValidateAudience = false,
-            IssuerSigningKey = TokenService.SigningKey(configuration)
-        });
+builder.Services.AddAuthentication(JwtBearerDefaults.AuthenticationScheme).AddJwtBearer(options =>
+    options.TokenValidationParameters = new TokenValidationParameters
+    {
+        ValidateIssuer = false,
+        ValidateAudience = false,
+        IssuerSigningKey = TokenService.SigningKey(builder.Configuration)
+    });
 // One policy per permission code, named as PermissionPolicies.For gives it.
 builder.Services.AddAuthorization(options =>
 {

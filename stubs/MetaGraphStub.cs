@@ -41,35 +41,21 @@ public static class MetaGraphStub
             await next();
         });
 
-        app.MapGet("/{version}/{node}/posts", (string node) =>
+        IResult List(string node, Func<Post, object> shape)
         {
-            lock (posts)
-            {
-                return Results.Json(new
-                {
-                    data = PostsOf(node).Select(post => new
-                    {
-                        id = post.Id, message = post.Text, full_picture = post.ImageUrl,
-                        permalink_url = post.Permalink, created_time = post.Time
-                    }).ToArray()
-                });
-            }
-        });
+            lock (posts) return Results.Json(new { data = PostsOf(node).Select(shape).ToArray() });
+        }
 
-        app.MapGet("/{version}/{node}/media", (string node) =>
+        app.MapGet("/{version}/{node}/posts", (string node) => List(node, post => new
         {
-            lock (posts)
-            {
-                return Results.Json(new
-                {
-                    data = PostsOf(node).Select(post => new
-                    {
-                        id = post.Id, caption = post.Text, media_url = post.ImageUrl,
-                        permalink = post.Permalink, timestamp = post.Time
-                    }).ToArray()
-                });
-            }
-        });
+            id = post.Id, message = post.Text, full_picture = post.ImageUrl, permalink_url = post.Permalink,
+            created_time = post.Time
+        }));
+
+        app.MapGet("/{version}/{node}/media", (string node) => List(node, post => new
+        {
+            id = post.Id, caption = post.Text, media_url = post.ImageUrl, permalink = post.Permalink, timestamp = post.Time
+        }));
 
         app.MapPost("/{version}/{node}/{edge}", async (HttpRequest request, string node, string edge) =>
         {
