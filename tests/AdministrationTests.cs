@@ -69,6 +69,11 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Empty((await admin.GetAsync("api/expenses?status=Pending").Json()).EnumerateArray());
         var summary = await admin.GetAsync("api/expenses/summary").Json();
         Assert.Equal(1200.75m, summary.GetProperty("totalApproved").GetDecimal());
+
+        // The project goes; its expense stays, without a project.
+        await admin.DeleteAsync($"api/projects/{project.GetProperty("id")}").Status(HttpStatusCode.NoContent);
+        var kept = Assert.Single((await admin.GetAsync("api/expenses").Json()).EnumerateArray());
+        Assert.Equal(JsonValueKind.Null, kept.GetProperty("projectId").ValueKind);
     }
 
     [Fact]

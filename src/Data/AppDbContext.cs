@@ -47,5 +47,8 @@ public class AppDbContext(DbContextOptions<AppDbContext> options) : DbContext(op
         // A role that still has users is refused by RolesController rather than deleting them.
         modelBuilder.Entity<AdminUser>().HasOne(user => user.RoleDefinition).WithMany(role => role.Users)
             .HasForeignKey(user => user.Role).OnDelete(DeleteBehavior.Restrict);
+        // Expenses are financial records: deleting their project leaves them without one.
+        modelBuilder.Entity<Expense>().HasOne(expense => expense.Project).WithMany()
+            .HasForeignKey(expense => expense.ProjectId).OnDelete(DeleteBehavior.SetNull);
     }
 }

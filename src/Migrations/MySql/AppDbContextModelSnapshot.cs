@@ -802,7 +802,8 @@ namespace DRAROLIO.ORG.Api.Migrations.MySql
                 {
                     b.HasOne("DRAROLIO.ORG.Api.Models.Project", "Project")
                         .WithMany()
-                        .HasForeignKey("ProjectId");
+                        .HasForeignKey("ProjectId")
+                        .OnDelete(DeleteBehavior.SetNull);
 
                     b.Navigation("Project");
                 });

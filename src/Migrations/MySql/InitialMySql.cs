@@ -503,7 +503,8 @@ namespace DRAROLIO.ORG.Api.Migrations.MySql
                         name: "FK_Expenses_Projects_ProjectId",
                         column: x => x.ProjectId,
                         principalTable: "Projects",
-                        principalColumn: "Id");
+                        principalColumn: "Id",
+                        onDelete: ReferentialAction.SetNull);
                 })
                 .Annotation("MySql:CharSet", "utf8mb4");
 
