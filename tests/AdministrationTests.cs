@@ -139,4 +139,15 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         Assert.Equal("[redacted]", headers.GetProperty("Authorization").GetString());
         Assert.Equal("[redacted]", headers.GetProperty("Cookie").GetString());
     }
+
+    [Fact]
+    public async Task DatabaseErrorIsLoggedUnderTheCaller()
+    {
+        var admin = await api.SignInAsync();
+        await admin.PostAsJsonAsync("api/expenses", new { title = "Fuel", amount = 5, date = DateTime.UtcNow, projectId = 999999 })
+            .Status(HttpStatusCode.ServiceUnavailable);
+
+        var log = await api.Db(db => db.ExceptionLogs.SingleAsync(l => l.Path == "/api/expenses"));
+        Assert.Equal("admin", log.Username);
+    }
 }

@@ -65,6 +65,8 @@ public class ExceptionLoggingMiddleware
                         Headers = headers,
                         CreatedAt = DateTime.UtcNow
                     };
+                    // A failed SaveChanges leaves its entities tracked; the log row is saved alone.
+                    db.ChangeTracker.Clear();
                     db.ExceptionLogs.Add(log);
                     await db.SaveChangesAsync();
                 }
