@@ -20,15 +20,20 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
             db.Donations.AddRange(
                 new Donation { DonorName = "A. Mehta", Email = "asha@example.org", Amount = 500, Status = DonationStatus.Completed },
                 new Donation { DonorName = "Asha Mehta", Email = "other@example.org", Amount = 250, Status = DonationStatus.Completed },
-                new Donation { DonorName = "Asha Mehta", Email = "asha@example.org", Amount = 999, Status = DonationStatus.Pending });
+                new Donation { DonorName = "Asha Mehta", Email = "asha@example.org", Amount = 999, Status = DonationStatus.Pending },
+                new Donation { DonorName = "Walk-in", Email = "", Amount = 40, Status = DonationStatus.Completed });
             return db.SaveChangesAsync();
         });
 
+        // Another donor's gift under the same name, and gifts without an email, are not hers.
         var listed = Assert.Single((await admin.GetAsync("api/donors?search=asha@").Json()).EnumerateArray());
-        Assert.Equal(750m, listed.GetProperty("totalDonated").GetDecimal());
+        Assert.Equal(500m, listed.GetProperty("totalDonated").GetDecimal());
+        await admin.PostAsJsonAsync("api/donors", new { name = "Walk-in", type = 0, email = "" }).Json();
+        var noEmail = Assert.Single((await admin.GetAsync("api/donors?search=Walk-in").Json()).EnumerateArray());
+        Assert.Equal(0m, noEmail.GetProperty("totalDonated").GetDecimal());
 
         await admin.DeleteAsync($"api/donors/{donor.GetProperty("id")}").Status(HttpStatusCode.NoContent);
-        Assert.Equal(2, await AuditCount("Donor"));
+        Assert.Equal(3, await AuditCount("Donor"));
     }
 
     [Theory]
@@ -64,7 +69,9 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
 
         await admin.PutAsJsonAsync($"api/expenses/{id}/status", new { status = ExpenseStatus.Approved, approvedBy = "Treasurer" }).Json();
 
+        // The approver is the signed-in user, whatever name the request gives.
         var approved = Assert.Single((await admin.GetAsync("api/expenses?status=Approved").Json()).EnumerateArray());
+        Assert.Equal("admin", approved.GetProperty("approvedBy").GetString());
         Assert.Equal("Kitchen", approved.GetProperty("project").GetProperty("name").GetString());
         Assert.Empty((await admin.GetAsync("api/expenses?status=Pending").Json()).EnumerateArray());
         var summary = await admin.GetAsync("api/expenses/summary").Json();
@@ -122,7 +129,7 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
     }
 
     [Fact]
-    public async Task UnhandledErrorAnswers503AndIsLoggedWithoutSecrets()
+    public async Task UnhandledErrorAnswers500AndIsLoggedWithoutSecrets()
     {
         // A payment service that can't be reached makes initiate throw.
         var host = api.With("Razorpay:BaseUrl", "http://127.0.0.1:9/");
@@ -131,7 +138,7 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
         client.DefaultRequestHeaders.Add("Cookie", "session=secret");
 
         var body = await client.PostAsJsonAsync("api/donations/initiate",
-            new { donorName = "Ravi", email = "r@example.org", phone = "1", amount = 10 }).Json(HttpStatusCode.ServiceUnavailable);
+            new { donorName = "Ravi", email = "r@example.org", phone = "1", amount = 10 }).Json(HttpStatusCode.InternalServerError);
 
         Assert.Equal("A server error occurred. Please contact support.", body.GetProperty("error").GetString());
         var log = await api.Db(db => db.ExceptionLogs.SingleAsync(l => l.Path == "/api/donations/initiate"));
@@ -145,7 +152,7 @@ public class AdministrationTests(ApiFactory api) : IClassFixture<ApiFactory>
     {
         var admin = await api.SignInAsync();
         await admin.PostAsJsonAsync("api/expenses", new { title = "Fuel", amount = 5, date = DateTime.UtcNow, projectId = 999999 })
-            .Status(HttpStatusCode.ServiceUnavailable);
+            .Status(HttpStatusCode.InternalServerError);
 
         var log = await api.Db(db => db.ExceptionLogs.SingleAsync(l => l.Path == "/api/expenses"));
         Assert.Equal("admin", log.Username);

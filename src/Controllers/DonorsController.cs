@@ -30,12 +30,11 @@ public class DonorsController : ControllerBase
         // Runs one sum query per donor, so the cost grows with the number of donors returned.
         foreach (var donor in donors)
         {
-            // Totals are matched by email or by name, not by donor id, so donors sharing a name or
-            // email are credited with each other's donations, and anonymous donations stored as
-            // "Anonymous" match only a donor with that name.
+            // Totals are matched by email, not by donor id, so donors sharing an email are credited
+            // with each other's donations, and a donor without an email has none.
             var totalDonated = await _db.Donations
                 .Where(d => d.Status == DonationStatus.Completed &&
-                    (d.Email == donor.Email || d.DonorName == donor.Name))
+                    d.Email != "" && d.Email == donor.Email)
                 .SumAsync(d => (decimal?)d.Amount) ?? 0;
             results.Add(new
             {
@@ -90,7 +89,7 @@ public class DonorsController : ControllerBase
         if (donor is null) return NotFound();
         _db.Donors.Remove(donor);
         await _db.SaveChangesAsync();
-        // Deleting a donor does not touch donations, since they are linked only by email and name.
+        // Deleting a donor does not touch donations, since they are linked only by email.
         await _audit.LogAsync("Delete", "Donor", id.ToString(), "");
         return NoContent();
     }

@@ -58,9 +58,9 @@ public class ExpensesController : ControllerBase
         var expense = await _db.Expenses.FindAsync(id);
         if (expense is null) return NotFound();
         expense.Status = dto.Status;
-        expense.ApprovedBy = dto.ApprovedBy;
+        expense.ApprovedBy = User.Identity?.Name;
         await _db.SaveChangesAsync();
-        await _audit.LogAsync("StatusChange", "Expense", id.ToString(), $"{dto.Status} by {dto.ApprovedBy}");
+        await _audit.LogAsync("StatusChange", "Expense", id.ToString(), $"{dto.Status} by {expense.ApprovedBy}");
         return Ok(expense);
     }
 

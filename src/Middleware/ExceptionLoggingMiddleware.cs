@@ -77,7 +77,7 @@ public class ExceptionLoggingMiddleware
             }
 
             // Return a generic error response
-            context.Response.StatusCode = StatusCodes.Status503ServiceUnavailable;
+            context.Response.StatusCode = StatusCodes.Status500InternalServerError;
             context.Response.ContentType = "application/json";
             // Every unhandled error, whatever its type, gets this fixed body, so exception details
             // never reach the client.
