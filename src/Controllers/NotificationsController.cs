@@ -23,7 +23,7 @@ public class NotificationsController : ControllerBase
     }
 
     [HttpPut("{id:int}/read")]
-    [Microsoft.AspNetCore.Authorization.Authorize(Policy = "Permission:notifications.manage")]
+    [Authorize(Policy = "Permission:notifications.manage")]
     public async Task<IActionResult> MarkRead(int id)
     {
         var notification = await _db.Notifications.FindAsync(id);
@@ -34,7 +34,7 @@ public class NotificationsController : ControllerBase
     }
 
     [HttpPut("read-all")]
-    [Microsoft.AspNetCore.Authorization.Authorize(Policy = "Permission:notifications.manage")]
+    [Authorize(Policy = "Permission:notifications.manage")]
     public async Task<IActionResult> MarkAllRead()
     {
         var unread = await _db.Notifications.Where(n => !n.IsRead).ToListAsync();
