@@ -41,7 +41,7 @@ public class ExceptionLoggingMiddleware
                 _logger.LogError(ex, "Unhandled exception caught by middleware");
 
                 // Null when AppDbContext is not registered; the error then goes to ILogger only.
-                var db = context.RequestServices.GetService(typeof(AppDbContext)) as AppDbContext;
+                var db = context.RequestServices.GetService<AppDbContext>();
                 if (db != null)
                 {
                     // Unauthenticated users are stored as "anonymous"; an authenticated identity
