@@ -16,7 +16,8 @@ public static class MetaGraphStub
         var lastId = 0L;
 
         IResult Error(string message, int code) =>
-            Results.Json(new { error = new { message, type = "OAuthException", code } }, statusCode: 400);
+            Results.Json(new { error = new { message, type = "OAuthException", code } },
+                statusCode: StatusCodes.Status400BadRequest);
 
         List<Post> PostsOf(string node)
         {
